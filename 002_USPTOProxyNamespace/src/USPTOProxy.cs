@@ -639,7 +639,7 @@ namespace USPTOProxy_Namespace
 			patent = USPTOProxy.GetPatent(this.strSerial);
 			// Because GetPatent returns only after a full parse, Failed is set only if it returns
 			// null.
-			searchStatus = (patent == null) ? SearchStatusEnum.Failed : SearchStatusEnum.Ok;
+			searchStatus = (patent == null) ? SearchStatusEnum.Failed : SearchStatusEnum.Complete;
 			
 			if (this.GetPatentCompleteEvent != null)
 			{
@@ -649,7 +649,7 @@ namespace USPTOProxy_Namespace
 		}
 
 		/// <summary>
-		/// Abort acts only while Running; in Created, Ok or Failed it does nothing. It sets Aborted
+		/// Abort acts only while Running; in Created, Complete or Failed it does nothing. It sets Aborted
 		/// and clears the result.
 		/// </summary>
 		public void Abort()
@@ -702,7 +702,7 @@ namespace USPTOProxy_Namespace
 		{
 			searchStatus = SearchStatusEnum.Running;
 			patentApplication = USPTOProxy.GetPatentApplication(this.strSerial);
-			searchStatus = (patentApplication == null) ? SearchStatusEnum.Failed : SearchStatusEnum.Ok;
+			searchStatus = (patentApplication == null) ? SearchStatusEnum.Failed : SearchStatusEnum.Complete;
 			
 			if (this.GetPatentApplicationCompleteEvent != null)
 			{
