@@ -69,6 +69,7 @@ namespace USPTOProxy_Namespace
                     Stream responseStream = webRequest.GetResponse().GetResponseStream();
                     // Newlines become CRLF so the hits pattern ending in "\r\n" can match.
                     String strBuffer = new StreamReader(responseStream, Encoding.ASCII).ReadToEnd().Replace("\n", "\r\n");
+                    responseStream.Close();
                     Regex regexLinks = new Regex("<TD valign=top><A  HREF=[\\s\\S]*?>([\\s\\S]*?)</A></TD>", RegexOptions.Multiline | RegexOptions.CultureInvariant);
                     MatchCollection matchesLinks = regexLinks.Matches(strBuffer);
 
@@ -87,8 +88,9 @@ namespace USPTOProxy_Namespace
                     }
                     else if (enumResultsFormat == QueryResultsFormatEnum.FullResults)
                     {
-                        // Each hit triggers a separate blocking fetch; null records are skipped.
-                        for (int i = 0; i < matchesLinks.Count; i++)
+                        // Each hit triggers a separate blocking fetch with its number, the first of
+                        // its pair of matches; null records are skipped.
+                        for (int i = 0; i < matchesLinks.Count; i += 2)
                         {
                             PatentApplication patentApplication = USPTOProxy.GetPatentApplication(matchesLinks[i].Groups[1].Value.Replace(",", "").Trim());
                             if (patentApplication != null) arrayQueryResults.Add(patentApplication);

@@ -86,6 +86,7 @@ namespace USPTOProxy_Namespace
                     // Newlines are widened to CRLF so the hits pattern, which ends on "\r\n", can
                     // match.
                     String strBuffer = new StreamReader(responseStream, Encoding.ASCII).ReadToEnd().Replace("\n", "\r\n");
+                    responseStream.Close();
                     Regex regexLinks = new Regex("<TD valign=top><A  HREF=[\\s\\S]*?>([\\s\\S]*?)</A></TD>", RegexOptions.Multiline | RegexOptions.CultureInvariant);
                     MatchCollection matchesLinks = regexLinks.Matches(strBuffer);
 
@@ -105,9 +106,10 @@ namespace USPTOProxy_Namespace
                     }
                     else if (enumResultsFormat == QueryResultsFormatEnum.FullResults)
                     {
-                        // Each hit costs a further blocking GetPatent call; null records are
-                        // dropped, so the list can be shorter than the hit count.
-                        for (int i = 0; i < matchesLinks.Count; i++)
+                        // Each hit costs a further blocking GetPatent call with its number, the
+                        // first of its pair of matches; null records are dropped, so the list can be
+                        // shorter than the hit count.
+                        for (int i = 0; i < matchesLinks.Count; i += 2)
                         {
                             Patent patent = USPTOProxy.GetPatent(matchesLinks[i].Groups[1].Value.Replace(",", "").Trim());
                             if (patent != null) arrayQueryResults.Add(patent);

@@ -137,6 +137,7 @@ namespace USPTOProxy_Namespace
 					// Line breaks are stripped first so that the HTML patterns below can match
 					// across what were separate lines of the page.
 					string strResponse = reader.ReadToEnd().Replace("\r", "").Replace("\n", "");
+					wrespSearch.Close();
 
 					patent = new Patent();
 
@@ -364,6 +365,7 @@ namespace USPTOProxy_Namespace
 					Stream stream = wrespSearch.GetResponseStream();
 					StreamReader reader = new StreamReader(stream, System.Text.Encoding.ASCII);
 					string strResponse = reader.ReadToEnd().Replace("\r", "").Replace("\n", "");
+					wrespSearch.Close();
 
 					patentApplication = new PatentApplication();
 
@@ -492,6 +494,7 @@ namespace USPTOProxy_Namespace
 								Stream stream1 = wresp1.GetResponseStream();
 								StreamReader reader1 = new StreamReader(stream1, System.Text.Encoding.ASCII);
 								string strResponse1 = reader1.ReadToEnd();
+								wresp1.Close();
 								strResponse1 = strResponse1.Replace("\n", "\r\n");
 
 								// The application counts as issued when the result page holds a
@@ -555,6 +558,7 @@ namespace USPTOProxy_Namespace
 				Stream stream = wrespSearch.GetResponseStream();
 				StreamReader reader = new StreamReader(stream, System.Text.Encoding.ASCII);
 				string strResponse = reader.ReadToEnd().Replace("\r", "").Replace("\n", "");
+				wrespSearch.Close();
 				
 				// The capture ends at the first space after "through".
 				strDataThroughDate = new Regex(@"Data current through (.*?) ", RegexOptions.IgnoreCase|RegexOptions.Singleline).Match(strResponse).Groups[1].Value;
@@ -579,6 +583,7 @@ namespace USPTOProxy_Namespace
 				Stream stream = wrespSearch.GetResponseStream();
 				StreamReader reader = new StreamReader(stream, System.Text.Encoding.ASCII);
 				string strResponse = reader.ReadToEnd().Replace("\r", "").Replace("\n", "");
+				wrespSearch.Close();
 
 				// The capture runs up to the first period after the status tag.
 				strDataThroughDate = new Regex(@"Data current through <Status_Date>(.*?)\.", RegexOptions.IgnoreCase|RegexOptions.Singleline).Match(strResponse).Groups[1].Value;
