@@ -1,5 +1,7 @@
 using System;
 using System.Collections;
+using System.Net;
+using System.Net.Sockets;
 using System.Threading;
 using USPTOProxy_Namespace;
 using Xunit;
@@ -61,6 +63,33 @@ namespace USPTOProxyTests
 			threadFetches.Start();
 
 			Assert.True(threadFetches.Join(60000));
+		}
+
+		[Fact]
+		public void FetchesFailWhenTheSiteCannotBeReached()
+		{
+			IWebProxy proxySite = WebRequest.DefaultWebProxy;
+			TcpListener tcpListener = new TcpListener(IPAddress.Loopback, 0);
+			tcpListener.Start();
+			WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + ((IPEndPoint)tcpListener.LocalEndpoint).Port);
+			tcpListener.Stop();
+			try
+			{
+				ManualResetEvent eventPatent = new ManualResetEvent(false);
+				ManualResetEvent eventApplication = new ManualResetEvent(false);
+				GetPatentAsync getPatent = USPTOProxy.GetPatent_Start("7000001", delegate(string strSerial, Patent patent) { eventPatent.Set(); });
+				GetPatentApplicationAsync getApplication = USPTOProxy.GetPatentApplication_Start("20040012345", delegate(string strSerial, PatentApplication patentApplication) { eventApplication.Set(); });
+
+				Assert.True(eventPatent.WaitOne(60000) && eventApplication.WaitOne(60000));
+				Assert.Equal(SearchStatusEnum.Failed, getPatent.searchStatus);
+				Assert.Null(getPatent.patent);
+				Assert.Equal(SearchStatusEnum.Failed, getApplication.searchStatus);
+				Assert.Null(getApplication.patentApplication);
+			}
+			finally
+			{
+				WebRequest.DefaultWebProxy = proxySite;
+			}
 		}
 
 		[Fact]

@@ -281,12 +281,13 @@ namespace USPTO_Proxy_Demo_Application
 		/// <summary>
 		/// Runs when the background fetch begins by GetPatent_Start finishes; strSerial is the
 		/// serial that was requested. ShowDialog keeps this call from returning until the record
-		/// window is closed. patent is passed on without a null check, unlike the waiting fetch.
+		/// window is closed. As with the waiting fetch, a null result opens no window.
 		/// </summary>
 		public void FetchPatentAsynchronouslyComplete( string			strSerial,
 													   Patent			patent)
 		{
-			new ShowPatent(patent).ShowDialog();
+			if (patent != null)
+				new ShowPatent(patent).ShowDialog();
 		}
 
 		/// <summary>
@@ -296,7 +297,8 @@ namespace USPTO_Proxy_Demo_Application
 		public void FetchPatentApplicationAsynchronouslyComplete( string				strSerial,
 													              PatentApplication		patentApplication)
 		{
-			new ShowPatentApplication(patentApplication).ShowDialog();
+			if (patentApplication != null)
+				new ShowPatentApplication(patentApplication).ShowDialog();
 		}
 
 		/// <summary>

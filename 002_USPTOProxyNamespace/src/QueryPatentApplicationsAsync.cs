@@ -45,6 +45,9 @@ namespace USPTOProxy_Namespace
             // start asynch seaqrch
             searchThread = new Thread(new ThreadStart(Go));
             searchThread.IsBackground = true;
+            // Running is set before the thread starts, so that an Abort straight after the start
+            // is not ignored.
+            searchStatus = SearchStatusEnum.Running;
             searchThread.Start();
         }
 
@@ -53,12 +56,13 @@ namespace USPTOProxy_Namespace
         /// </summary>
         internal void Go()
         {
-            searchStatus = SearchStatusEnum.Running;
-            // The query is appended without any encoding, unlike the patent search.
-            string strURL = "http://appft1.uspto.gov/netacgi/nph-Parser?Sect1=PTO2&Sect2=HITOFF&u=%2Fnetahtml%2FPTO%2Fsearch-adv.html&r=0&p=1&f=S&l=50&Query=" + strQuery + "&d=PG01";
+            // The query is encoded as in the patent search.
+            string strURL = "http://appft1.uspto.gov/netacgi/nph-Parser?Sect1=PTO2&Sect2=HITOFF&u=%2Fnetahtml%2FPTO%2Fsearch-adv.html&r=0&p=1&f=S&l=50&Query=" + Uri.EscapeDataString(strQuery).Replace("%20", "+") + "&d=PG01";
 
             // handle multiple page results
             int iRetries = 0;
+            // The number of results that the pages read in full have added.
+            int iPageStart = 0;
             // Loops until a page carries no NEXT_LIST link, which leaves strURL empty.
             while (strURL.Length > 0)
             {
@@ -66,6 +70,9 @@ namespace USPTOProxy_Namespace
                 webRequest.Timeout = 60000;
                 try
                 {
+                    // Results that a failed try of this page added are taken out before it is read
+                    // again.
+                    arrayQueryResults.RemoveRange(iPageStart, arrayQueryResults.Count - iPageStart);
                     Stream responseStream = webRequest.GetResponse().GetResponseStream();
                     // Newlines become CRLF so the hits pattern ending in "\r\n" can match.
                     String strBuffer = new StreamReader(responseStream, Encoding.ASCII).ReadToEnd().Replace("\n", "\r\n");
@@ -115,11 +122,12 @@ namespace USPTOProxy_Namespace
                     if (strURL.Length > 0) strURL = "http://appft1.uspto.gov" + strURL;
                     // Only consecutive failures count toward the limit.
                     iRetries = 0;
+                    iPageStart = arrayQueryResults.Count;
                 }
                 catch (Exception)
                 {
                     // The same URL is requested again; entries already added from the failing page
-                    // remain.
+                    // are taken out when the next try starts.
                     if (++iRetries < 10)
                     {
                     }
@@ -132,8 +140,12 @@ namespace USPTOProxy_Namespace
                     }
                 }
             }
-            if (arrayQueryResults != null && searchStatus != SearchStatusEnum.Failed)
-                searchStatus = SearchStatusEnum.Complete;
+            // The lock keeps Abort from aborting a search whose result is already set.
+            lock (this)
+            {
+                if (arrayQueryResults != null && searchStatus != SearchStatusEnum.Failed)
+                    searchStatus = SearchStatusEnum.Complete;
+            }
             // Raised on the background thread once the loop exits normally or by failure.
             if (QueryPatentApplicationsCompleteEvent != null) QueryPatentApplicationsCompleteEvent(strQuery, enumResultsFormat, arrayQueryResults);
         }
@@ -143,13 +155,16 @@ namespace USPTOProxy_Namespace
         /// </summary>
         public void Abort()
         {
-            if (searchThread != null)
+            lock (this)
             {
-                if (searchStatus == SearchStatusEnum.Running)
+                if (searchThread != null)
                 {
-                    searchThread.Abort();
-                    searchStatus = SearchStatusEnum.Aborted;
-                    arrayQueryResults.Clear();
+                    if (searchStatus == SearchStatusEnum.Running)
+                    {
+                        searchThread.Abort();
+                        searchStatus = SearchStatusEnum.Aborted;
+                        arrayQueryResults.Clear();
+                    }
                 }
             }
         }

@@ -60,6 +60,9 @@ namespace USPTOProxy_Namespace
             // start asynch seaqrch
             searchThread = new Thread(new ThreadStart(Go));
             searchThread.IsBackground = true;
+            // Running is set before the thread starts, so that an Abort straight after the start
+            // is not ignored.
+            searchStatus = SearchStatusEnum.Running;
             searchThread.Start();
         }
 
@@ -68,13 +71,14 @@ namespace USPTOProxy_Namespace
         /// </summary>
         internal void Go()
         {
-            searchStatus = SearchStatusEnum.Running;
             // run query
-            string strQuery2 = strQuery.Replace("/", "%2F").Replace("\"", "%22").Replace(" ", "+");
+            string strQuery2 = Uri.EscapeDataString(strQuery).Replace("%20", "+");
             string strURL = "http://patft.uspto.gov/netacgi/nph-Parser?Sect1=PTO2&Sect2=HITOFF&u=%2Fnetahtml%2Fsearch-adv.htm&r=0&f=S&l=50&d=PTXT&RS=TTL%2Fcomputerized&Refine=Refine+Search&Refine=Refine+Search&Query=" + strQuery2;
 
             // handle multiple page results
             int iRetries = 0;
+            // The number of results that the pages read in full have added.
+            int iPageStart = 0;
             // An empty strURL ends the loop; it becomes empty when a page has no NEXT_LIST link.
             while (strURL.Length > 0)
             {
@@ -82,6 +86,9 @@ namespace USPTOProxy_Namespace
                 webRequest.Timeout = 60000;
                 try
                 {
+                    // Results that a failed try of this page added are taken out before it is read
+                    // again.
+                    arrayQueryResults.RemoveRange(iPageStart, arrayQueryResults.Count - iPageStart);
                     Stream responseStream = webRequest.GetResponse().GetResponseStream();
                     // Newlines are widened to CRLF so the hits pattern, which ends on "\r\n", can
                     // match.
@@ -137,11 +144,12 @@ namespace USPTOProxy_Namespace
                     // The retry counter counts consecutive failures only and resets after each
                     // good page.
                     iRetries = 0;
+                    iPageStart = arrayQueryResults.Count;
                 }
                 catch (Exception) 
                 {
-                    // A failed page is requested again with the same URL; results already added
-                    // from that page stay and may be added twice.
+                    // A failed page is requested again with the same URL; the results it already
+                    // added are taken out when the next try starts.
                     if (++iRetries < 10)
                     {
                     }
@@ -155,8 +163,12 @@ namespace USPTOProxy_Namespace
                     }
                 }
             }
-            if (arrayQueryResults != null && searchStatus != SearchStatusEnum.Failed)
-                searchStatus = SearchStatusEnum.Complete;
+            // The lock keeps Abort from aborting a search whose result is already set.
+            lock (this)
+            {
+                if (arrayQueryResults != null && searchStatus != SearchStatusEnum.Failed)
+                    searchStatus = SearchStatusEnum.Complete;
+            }
             // Fires on the search thread, not the caller's; an aborted thread does not reach here.
             if (QueryPatentsCompleteEvent != null) QueryPatentsCompleteEvent(strQuery, enumResultsFormat, arrayQueryResults);
         }
@@ -167,13 +179,16 @@ namespace USPTOProxy_Namespace
         /// </summary>
         public void Abort() 
         {
-            if (searchThread != null) 
+            lock (this)
             {
-                if (searchStatus == SearchStatusEnum.Running)
+                if (searchThread != null) 
                 {
-                    searchThread.Abort();
-                    searchStatus = SearchStatusEnum.Aborted;
-                    arrayQueryResults.Clear();
+                    if (searchStatus == SearchStatusEnum.Running)
+                    {
+                        searchThread.Abort();
+                        searchStatus = SearchStatusEnum.Aborted;
+                        arrayQueryResults.Clear();
+                    }
                 }
             }
         }

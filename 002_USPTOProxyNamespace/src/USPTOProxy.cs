@@ -122,8 +122,9 @@ namespace USPTOProxy_Namespace
 			Patent patent = null;
 
 			// strSearchURL is cleared only after a whole page has been parsed, so any exception in
-			// the request or the parsing sends the loop round to request the same URL again; the
-			// method returns only after one full pass.
+			// the request or the parsing sends the loop round to request the same URL again; after
+			// 10 failed tries in a row the method gives up and returns null.
+			int iRetries = 0;
 			while (strSearchURL.Length > 0)
 			{
 				WebRequest wrSearch = WebRequest.Create(strSearchURL);
@@ -334,10 +335,15 @@ namespace USPTOProxy_Namespace
 				catch (Exception e1)
 				{
 					System.Diagnostics.Debug.WriteLine(e1.Message);
+					if (++iRetries >= 10)
+					{
+						patent = null;
+						break;
+					}
 				}
 			}
 
-			// This is null only if no pass ever reached the point where a Patent is created.
+			// This is null only if the page could not be read and parsed in 10 tries.
 			return patent;
 		}
 
@@ -348,12 +354,13 @@ namespace USPTOProxy_Namespace
 		/// <returns>Returns a PatentApplication object</returns>
 		public static PatentApplication GetPatentApplication(string strSerial)
 		{
-			// The application search uses the same retry rule as GetPatent: the loop ends only
-			// after a full parse.
+			// The application search uses the same retry rule as GetPatent: the loop ends after a
+			// full parse, or after 10 failed tries in a row with null.
 			string strSearchURL = "http://appft1.uspto.gov/netacgi/nph-Parser?Sect1=PTO2&Sect2=HITOFF&p=1&u=%2Fnetahtml%2FPTO%2Fsearch-bool.html&r=1&f=G&l=50&co1=AND&d=PG01&s1=" + strSerial + "&OS=" + strSerial + "&RS=" + strSerial;
 
 			PatentApplication patentApplication = null;
 
+			int iRetries = 0;
 			while (strSearchURL.Length > 0)
 			{
 				WebRequest wrSearch = WebRequest.Create(strSearchURL);
@@ -517,6 +524,11 @@ namespace USPTOProxy_Namespace
 				catch (Exception e1)
 				{
 					System.Diagnostics.Debug.WriteLine(e1.Message);
+					if (++iRetries >= 10)
+					{
+						patentApplication = null;
+						break;
+					}
 				}
 			}
 
@@ -635,16 +647,21 @@ namespace USPTOProxy_Namespace
 			}
 			
 			searchThread.IsBackground = true;
+			// Running is set before the thread starts, so that an Abort straight after the start
+			// is not ignored.
+			searchStatus = SearchStatusEnum.Running;
 			searchThread.Start();
 		}
 
 		internal void Go()
 		{
-			searchStatus = SearchStatusEnum.Running;
 			patent = USPTOProxy.GetPatent(this.strSerial);
-			// Because GetPatent returns only after a full parse, Failed is set only if it returns
-			// null.
-			searchStatus = (patent == null) ? SearchStatusEnum.Failed : SearchStatusEnum.Complete;
+			// GetPatent returns null after 10 failed tries, which sets Failed. The lock keeps Abort
+			// from aborting a fetch whose result is already set.
+			lock (this)
+			{
+				searchStatus = (patent == null) ? SearchStatusEnum.Failed : SearchStatusEnum.Complete;
+			}
 			
 			if (this.GetPatentCompleteEvent != null)
 			{
@@ -659,13 +676,16 @@ namespace USPTOProxy_Namespace
 		/// </summary>
 		public void Abort()
 		{
-			if (searchThread != null)
+			lock (this)
 			{
-				if (searchStatus == SearchStatusEnum.Running) 
+				if (searchThread != null)
 				{
-					searchThread.Abort();
-					searchStatus = SearchStatusEnum.Aborted;
-					patent = null;
+					if (searchStatus == SearchStatusEnum.Running) 
+					{
+						searchThread.Abort();
+						searchStatus = SearchStatusEnum.Aborted;
+						patent = null;
+					}
 				}
 			}
 		}
@@ -700,14 +720,19 @@ namespace USPTOProxy_Namespace
 			}
 			
 			searchThread.IsBackground = true;
+			// Running is set before the thread starts, so that an Abort straight after the start
+			// is not ignored.
+			searchStatus = SearchStatusEnum.Running;
 			searchThread.Start();
 		}
 
 		internal void Go()
 		{
-			searchStatus = SearchStatusEnum.Running;
 			patentApplication = USPTOProxy.GetPatentApplication(this.strSerial);
-			searchStatus = (patentApplication == null) ? SearchStatusEnum.Failed : SearchStatusEnum.Complete;
+			lock (this)
+			{
+				searchStatus = (patentApplication == null) ? SearchStatusEnum.Failed : SearchStatusEnum.Complete;
+			}
 			
 			if (this.GetPatentApplicationCompleteEvent != null)
 			{
@@ -720,13 +745,16 @@ namespace USPTOProxy_Namespace
 		/// </summary>
 		public void Abort()
 		{
-			if (searchThread != null)
+			lock (this)
 			{
-				if (searchStatus == SearchStatusEnum.Running) 
+				if (searchThread != null)
 				{
-					searchThread.Abort();
-					searchStatus = SearchStatusEnum.Aborted;
-					patentApplication = null;
+					if (searchStatus == SearchStatusEnum.Running) 
+					{
+						searchThread.Abort();
+						searchStatus = SearchStatusEnum.Aborted;
+						patentApplication = null;
+					}
 				}
 			}
 		}
