@@ -42,7 +42,7 @@ namespace USPTOProxy_Namespace
                 return;
             }
 
-            // start asynch seaqrch
+            // start async search
             searchThread = new Thread(new ThreadStart(Go));
             searchThread.IsBackground = true;
             // Running is set before the thread starts, so that an Abort straight after the start
@@ -66,7 +66,7 @@ namespace USPTOProxy_Namespace
             // Loops until a page carries no NEXT_LIST link, which leaves strURL empty.
             while (strURL.Length > 0)
             {
-                HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create(strURL);
+                WebRequest webRequest = WebRequest.Create(strURL);
                 webRequest.Timeout = 60000;
                 try
                 {
@@ -80,7 +80,7 @@ namespace USPTOProxy_Namespace
                     Regex regexLinks = new Regex("<TD valign=top><A  HREF=[\\s\\S]*?>([\\s\\S]*?)</A></TD>", RegexOptions.Multiline | RegexOptions.CultureInvariant);
                     MatchCollection matchesLinks = regexLinks.Matches(strBuffer);
 
-                    // you will get the title or patent number, depending on the <InputFormat>
+                    // number and title pairs, or full records, depending on enumResultsFormat
                     if (enumResultsFormat == QueryResultsFormatEnum.ReferencesOnly)
                     {
                         // Hits arrive as number and title match pairs; an odd count throws on i +
@@ -128,10 +128,7 @@ namespace USPTOProxy_Namespace
                 {
                     // The same URL is requested again; entries already added from the failing page
                     // are taken out when the next try starts.
-                    if (++iRetries < 10)
-                    {
-                    }
-                    else
+                    if (++iRetries >= 10)
                     {
                         // Ten consecutive failures discard all collected results.
                         arrayQueryResults.Clear();

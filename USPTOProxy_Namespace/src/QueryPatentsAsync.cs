@@ -57,7 +57,7 @@ namespace USPTOProxy_Namespace
                 return;
             }
 
-            // start asynch seaqrch
+            // start async search
             searchThread = new Thread(new ThreadStart(Go));
             searchThread.IsBackground = true;
             // Running is set before the thread starts, so that an Abort straight after the start
@@ -72,8 +72,7 @@ namespace USPTOProxy_Namespace
         internal void Go()
         {
             // run query
-            string strQuery2 = Uri.EscapeDataString(strQuery).Replace("%20", "+");
-            string strURL = "http://patft.uspto.gov/netacgi/nph-Parser?Sect1=PTO2&Sect2=HITOFF&u=%2Fnetahtml%2Fsearch-adv.htm&r=0&f=S&l=50&d=PTXT&RS=TTL%2Fcomputerized&Refine=Refine+Search&Refine=Refine+Search&Query=" + strQuery2;
+            string strURL = "http://patft.uspto.gov/netacgi/nph-Parser?Sect1=PTO2&Sect2=HITOFF&u=%2Fnetahtml%2Fsearch-adv.htm&r=0&f=S&l=50&d=PTXT&RS=TTL%2Fcomputerized&Refine=Refine+Search&Refine=Refine+Search&Query=" + Uri.EscapeDataString(strQuery).Replace("%20", "+");
 
             // handle multiple page results
             int iRetries = 0;
@@ -82,7 +81,7 @@ namespace USPTOProxy_Namespace
             // An empty strURL ends the loop; it becomes empty when a page has no NEXT_LIST link.
             while (strURL.Length > 0)
             {
-                HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create(strURL);
+                WebRequest webRequest = WebRequest.Create(strURL);
                 webRequest.Timeout = 60000;
                 try
                 {
@@ -97,7 +96,7 @@ namespace USPTOProxy_Namespace
                     Regex regexLinks = new Regex("<TD valign=top><A  HREF=[\\s\\S]*?>([\\s\\S]*?)</A></TD>", RegexOptions.Multiline | RegexOptions.CultureInvariant);
                     MatchCollection matchesLinks = regexLinks.Matches(strBuffer);
 
-                    // you will get the title or patent number, depending on the <InputFormat>
+                    // number and title pairs, or full records, depending on enumResultsFormat
                     if (enumResultsFormat == QueryResultsFormatEnum.ReferencesOnly)
                     {
                         // Matches come in pairs per hit, number then title, so the index steps by
@@ -150,10 +149,7 @@ namespace USPTOProxy_Namespace
                 {
                     // A failed page is requested again with the same URL; the results it already
                     // added are taken out when the next try starts.
-                    if (++iRetries < 10)
-                    {
-                    }
-                    else
+                    if (++iRetries >= 10)
                     {
                         // After 10 consecutive failures everything gathered so far is discarded
                         // and the search is marked Failed.
