@@ -490,24 +490,24 @@ namespace USPTOProxy_Namespace
 							string strLastName = (iComma >= 0) ? strFirstInventorName.Substring(0, iComma) : strFirstInventorName;
 							string strPatentURL = "http://patft.uspto.gov/netacgi/nph-Parser?Sect1=PTO2&Sect2=HITOFF&u=/netahtml/search-adv.htm&r=1&f=G&l=50&d=PTXT&p=1&p=1&S1=(" + patentApplication.strPatentApplicationNumber + ".APN.+AND+" + strLastName + ".INZZ.)&OS=apn/" + patentApplication.strPatentApplicationNumber + "+and+in/" + strLastName + "&RS=(APN/" + patentApplication.strPatentApplicationNumber + "+AND+IN/" + strLastName + ")";
 
-							WebRequest wr1 = WebRequest.Create(strPatentURL);
+							WebRequest wrPatent = WebRequest.Create(strPatentURL);
 							// The timeout is 600000 ms (ten minutes), while the other requests use
 							// 60000 ms (one minute).
-							wr1.Timeout = 600000;
+							wrPatent.Timeout = 600000;
 							try
 							{
-								WebResponse wresp1 = wr1.GetResponse();
+								WebResponse wrespPatent = wrPatent.GetResponse();
 
-								Stream stream1 = wresp1.GetResponseStream();
-								StreamReader reader1 = new StreamReader(stream1, System.Text.Encoding.ASCII);
-								string strResponse1 = reader1.ReadToEnd();
-								wresp1.Close();
-								strResponse1 = strResponse1.Replace("\n", "\r\n");
+								Stream streamPatent = wrespPatent.GetResponseStream();
+								StreamReader readerPatent = new StreamReader(streamPatent, System.Text.Encoding.ASCII);
+								string strPatentResponse = readerPatent.ReadToEnd();
+								wrespPatent.Close();
+								strPatentResponse = strPatentResponse.Replace("\n", "\r\n");
 
 								// The application counts as issued when the result page holds a
 								// patent title. A failed request leaves bIssued false and does not
 								// cause a retry.
-								if(strResponse1.IndexOf("United States Patent: ") > -1)
+								if(strPatentResponse.IndexOf("United States Patent: ") > -1)
 									patentApplication.bIssued = true;
 								else
 									patentApplication.bIssued = false;

@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using USPTOProxy_Namespace;					// for access to USPTOProxy functions
 												// New compiler rules mean the fully-qualified path 
-                                                // to USPTOProxy is no longer user by default.
+                                                // to USPTOProxy is no longer used by default.
 namespace USPTO_Proxy_Demo_Application
 {
 	/// <summary>
